@@ -22,8 +22,8 @@ namespace AlneDex.BatchInput.Common.Contexts
         }
 
         /// <summary>
-        /// The path format is ContextName[.RootName]. Returning the root needs the second segment
-        /// to equal the root element's local name.
+        /// The path format is ContextName[.RootName[.Child...]]. The second segment must equal the
+        /// root element's local name.
         /// </summary>
         public XElement GetData(string path)
         {
@@ -33,15 +33,11 @@ namespace AlneDex.BatchInput.Common.Contexts
             {
                 if (parts.Length >= 2)
                 {
+                    // A second segment other than the root's name returns null; further segments
+                    // walk child elements down from the root.
                     if(parts[1] == this.ContextData.Name.LocalName)
                     {
                         result = this.ContextData;
-                    }
-                    else
-                    {
-                        // In this branch result is still null. A path with three or more segments
-                        // throws a null reference here, and a two-segment path with another name
-                        // returns null.
                         for (int i = 2; i < parts.Length; i++)
                         {
                             result = result.Element(parts[i]);

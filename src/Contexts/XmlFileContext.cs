@@ -35,10 +35,9 @@ namespace AlneDex.BatchInput.Common.Contexts
 
             FileId = element.Attribute("FileId").Value;
 
-            // Only the first entry of Owners is used as owner and the second as owner type, so
-            // Owners must hold at least two entries; OwnerTypes is not read here.
+            // Only the first pair of the parallel Owners and OwnerTypes arrays is used.
             owner = info.Owners[0];
-            ownerType = info.Owners[1];
+            ownerType = info.OwnerTypes[0];
 
             ClientArchive archive = new ClientArchive();
 

@@ -2,7 +2,7 @@ namespace AlneDex.BatchInput.Common.Interfaces
 {
     using AlneDex.BatchInput.Common.Contexts;
     using System.Xml.Linq;
-    using Vortal.CommonLibrary.Entities;
+    using Fenlalio.CommonLibrary.Entities;
 
     /// <summary>
     /// Builds one entity from either an XML element with field mappings or a CSV line.

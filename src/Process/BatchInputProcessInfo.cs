@@ -7,7 +7,6 @@ using AlneDex.BatchInput.Common.Entities;
 using AlneDex.BatchInput.Common.Interfaces;
 using Fenlalio.CommonLibrary.BusinessTransactions;
 using Fenlalio.CommonLibrary.Entities;
-using Fenlalio.CommonLibrary.Exceptions;
 using Fenlalio.CommonLibrary.Helpers;
 using Fenlalio.CommonLibrary.Listeners;
 using Fenlalio.CommonLibrary.Session;
@@ -94,7 +93,7 @@ namespace AlneDex.BatchInput.Common.Process
         }
 
         /// <summary>
-        /// Read by position elsewhere: index 0 is the owner and index 1 the owner type.
+        /// Parallel to OwnerTypes: Owners[i] is of type OwnerTypes[i].
         /// </summary>
         public string[] _owners;
         public string[] Owners
@@ -127,11 +126,14 @@ namespace AlneDex.BatchInput.Common.Process
         public string CompanyCode { get; set; }
 
         /// <summary>
-        /// Company and user are stored only on SessionInfo, which the folder name is built from;
-        /// UserCode and CompanyCode are not set here.
+        /// Company and user are stored on SessionInfo, which the folder name is built from, and as
+        /// UserCode and CompanyCode.
         /// </summary>
         public BatchInputProcessInfo(string companyCode, string userCode, IListener listener)
         {
+            UserCode = userCode;
+            CompanyCode = companyCode;
+
             SessionInfo = new SessionInfo
             {
                 ResponsibleUser = userCode,
@@ -170,8 +172,8 @@ namespace AlneDex.BatchInput.Common.Process
 
         private string buildProcessExportBaseDir()
         {
-            // Trailing backslash lets relative export paths be appended directly.
-            return string.Format("{0}{1}\\", baseDir, this.BuildDirName());
+            // Trailing separator lets relative export paths be appended directly.
+            return string.Format("{0}{1}{2}", baseDir, this.BuildDirName(), Path.DirectorySeparatorChar);
         }
 
         private string BuildDirName()

@@ -38,7 +38,7 @@ namespace AlneDex.BatchInput.Common.Releases
 
         public void Initialize(XElement batchInputElement, IContext context, BatchInputProcessInfo info)
         {
-            // Path is appended to the run folder as given, e.g. run folder + "out\\".
+            // Path is appended to the run folder as given, e.g. run folder + "out".
             this.Path = info.ProcessExportDir + batchInputElement.Attribute("Path").Value;
 
             // The folder is created before any export so the serializer can write into it;
@@ -98,8 +98,8 @@ namespace AlneDex.BatchInput.Common.Releases
                     {
                         ObjectContext context = (ObjectContext)currentContext;
 
-                        // Adds a backslash only when Path lacks a trailing separator.
-                        string pathWithFilename = string.Format("{0}{1}{2}", Path, (Path.EndsWith("\\") || Path.EndsWith("/")) ? "" : "\\", Filename);
+                        // Adds the platform's separator only when Path lacks a trailing separator.
+                        string pathWithFilename = string.Format("{0}{1}{2}", Path, (Path.EndsWith("\\") || Path.EndsWith("/")) ? "" : System.IO.Path.DirectorySeparatorChar.ToString(), Filename);
 
                         string exportedPath = context.Serialize(pathWithFilename, Mode, EndPaths, info);
 

@@ -102,11 +102,16 @@ namespace AlneDex.BatchInput.Common.Releases
                                 {
                                     info.CurrentContexts.Add(ObjectName, elementLocalCtx);
                                 }
-                                // Unlike the XML branch, the last item stays under ObjectName
-                                // after the loop.
                                 foreach (XElement elementForEach in elementsForEach)
                                 {
                                     GetReleaseByNameInternal(elementForEach, elementLocalCtx, info);
+                                }
+
+                                // As in the XML branch, the item context is removed after each
+                                // pass.
+                                if (info.CurrentContexts.ContainsKey(ObjectName))
+                                {
+                                    info.CurrentContexts.Remove(ObjectName);
                                 }
                             }
                         }

@@ -4,10 +4,10 @@ namespace AlneDex.BatchInput.Common.Releases
     using System.Collections.Generic;
     using System.Xml.Schema;
     using System.Xml.Linq;
-    using Vortal.CommonLibrary.Entities;
+    using Fenlalio.CommonLibrary.Entities;
     using AlneDex.BatchInput.Common.Contexts;
     using AlneDex.BatchInput.Common.Interfaces;
-    using Vortal.CommonLibrary.BusinessTransactions;
+    using Fenlalio.CommonLibrary.BusinessTransactions;
     using AlneDex.BatchInput.Common.Process;
     using AlneDex.BatchInput.Common.Enums;
 

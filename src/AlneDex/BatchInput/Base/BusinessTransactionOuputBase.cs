@@ -113,9 +113,10 @@ namespace AlneDex.BatchInput.Base
             }
             else if(currObjCtx.ContextData is BaseEntity)
             {
-                // For a single existing entity only that entity is kept, and the new context's
-                // data is dropped.
-                newObjects = new CustomList<BaseEntity> { (BaseEntity)((ObjectContext)info.CurrentContexts[ctx.ContextName]).ContextData };
+                var entities = new CustomList<BaseEntity>();
+                AddNewContextToEntityList(entities, ctx);
+                entities.Add((BaseEntity)((ObjectContext)info.CurrentContexts[ctx.ContextName]).ContextData);
+                newObjects = entities;
             }
             else
             {
