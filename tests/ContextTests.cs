@@ -58,7 +58,7 @@ namespace AlneDex.BatchInput.Common.Tests
         public void CsvFileContextSplitsLinesAndReadsFieldsByPosition()
         {
             string company = TestRun.NewCompany();
-            TestRun.AddArchiveFile(company, "customers.csv", "Acme;ACME\nGlobex;;x");
+            TestRun.AddArchiveFile(company, "customers.csv", "Acme;ACME\r\nGlobex;;x\r\n");
             var element = XElement.Parse("<CsvFileContext Name='C' FileId='customers.csv' Separator=';'><Fields><Field Name='Code' Position='2'/><Field Name='Name' Position='1'/></Fields></CsvFileContext>");
 
             var context = new CsvFileContext(element, TestRun.NewInfo(company));

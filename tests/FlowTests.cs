@@ -121,7 +121,7 @@ namespace AlneDex.BatchInput.Common.Tests
         public void ImportStopsAtAnInvalidEntityAndNeedsAKnownContext()
         {
             string company = TestRun.NewCompany();
-            TestRun.AddArchiveFile(company, "catalogue.xml", string.Format("<Entities><Customer Name='{0}'/></Entities>", company));
+            TestRun.AddArchiveFile(company, "catalogue.xml", string.Format("<Entities><Customer Name='{0}'/><Customer Code='{0}' Name='{0}'/></Entities>", company));
             string context = "<XmlFileContext Name='Catalogue' FileId='catalogue.xml' xpath='Entities'/>";
 
             Assert.Throws<Exception>(() => TestRun.Run(company, TestRun.Document(context, "<ImportContext ContextName='Catalogue'/>")));

@@ -47,9 +47,9 @@ namespace AlneDex.BatchInput.Common.Contexts
             // The bytes are decoded as UTF-8.
             string data = Encoding.UTF8.GetString(fileData);
 
-            // Splitting on '\n' keeps any '\r' at the end of each line. A trailing newline
-            // produces a final empty line, which still gets a line context.
-            foreach (string lineData in data.Split('\n'))
+            // Lines end with "\n" or "\r\n". Trailing line ends are dropped first, so they give no
+            // empty last line.
+            foreach (string lineData in data.TrimEnd('\r', '\n').Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None))
             {
                 // Lines are unnamed, so they are reached through CsvLines and not by context name.
                 this.CsvLines.Add(new CsvLineContext("", lineData, this.Separator, this.Fields));

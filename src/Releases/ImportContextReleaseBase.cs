@@ -84,14 +84,17 @@ namespace AlneDex.BatchInput.Common.Releases
                         entity.MarkNew(true);
                     }
 
-                    // Validation and persistence are interleaved, so records before the first
-                    // invalid one are already saved when the exception stops the loop.
+                    // Every record is validated before any is saved, so an invalid record leaves
+                    // nothing of the import in the store.
                     foreach (BaseEntity obj in objectsFromXml)
                     {
                         if (!obj.ValidateOnBatchInputImport())
                         {
                             throw new Exception();
                         }
+                    }
+                    foreach (BaseEntity obj in objectsFromXml)
+                    {
                         obj.Persist();
                     }
 
