@@ -25,9 +25,9 @@ namespace AlneDex.BatchInput.Common.Contexts
         public CsvFileContext(XElement element, BatchInputProcessInfo info)
         {
             // Name, FileId and Separator are required, and a missing one throws a null reference.
-            this.ContextName = element.Attribute(("Name")).Value;
-            this.FileId = element.Attribute(("FileId")).Value;
-            this.Separator = element.Attribute(("Separator")).Value;
+            this.ContextName = element.Attribute("Name").Value;
+            this.FileId = element.Attribute("FileId").Value;
+            this.Separator = element.Attribute("Separator").Value;
 
             // Process the Mapping Fields.
             XElement fieldsElement = element.Elements().Single(elemName => elemName.Name.LocalName == "Fields");
@@ -64,10 +64,10 @@ namespace AlneDex.BatchInput.Common.Contexts
 
         public CsvField(XElement element)
         {
-            this.Name = element.Attribute(("Name")).Value;
+            this.Name = element.Attribute("Name").Value;
             // Position is one-based, as GetFieldByName subtracts 1. A non-numeric value throws
             // FormatException.
-            this.Position = int.Parse(element.Attribute(("Position")).Value);
+            this.Position = int.Parse(element.Attribute("Position").Value);
         }
     }
 
