@@ -28,20 +28,15 @@ namespace AlneDex.BatchInput.Common.Contexts
             }
 
             return result;
-
-
-        
-    }
+        }
 
         // Use this method to extract an object from the contexts.
         public static T GetObjectFromObject<T>(ObjectContext ctx, string path)
         {
             T result = default(T);
 
-            
-            var x = ctx;
-            result = (T)x.GetData(path);
-            
+            result = (T)ctx.GetData(path);
+
             return result;
         }
     }
